@@ -1233,8 +1233,8 @@ internal partial class Module1
 
   internal static unsafe void HandleSymbolListReceived(SymbolAutoComplete.CWPFCallBackWrapper* wrapper, std.SymbolDescVector* symbolList)
   {
-    // The wrapper keeps the target model pointer 4 bytes in.
-    UpdateSymbolAutoComplete(*(MixModeModel**)((byte*)wrapper + 4), symbolList);
+    // The wrapper keeps the target model pointer in its m_pModel field.
+    UpdateSymbolAutoComplete(*(MixModeModel**)((byte*)&wrapper->m_pModel), symbolList);
   }
 
   internal static unsafe void UpdateSymbolAutoComplete(MixModeModel* pThis, std.SymbolDescVector* items)
@@ -1246,30 +1246,30 @@ internal partial class Module1
     pAutoComplete.Clear();
     Int32 count = 0;
     byte* begin = *(byte**)items;
-    // Each symbol entry is 56 bytes; the count is the byte distance between the vector's begin and
-    // end pointers divided by 56.
-    if ((uint)((*(byte**)((byte*)items + 4) - begin) / 56) > 0U)
+    // The count is the byte distance between the vector's begin and end pointers divided by the
+    // size of one symbol entry.
+    if ((uint)((*(byte**)((byte*)&items->_Mylast) - begin) / sizeof(std.SymbolDesc)) > 0U)
     {
       Int32 index = 0;
       do
       {
-        // Within an entry the symbol string is at offset 0, the description at 4 and the exchange
-        // at 12.
+        // Within an entry the symbol string comes first, then the description and the exchange
+        // fields.
         String symbol = new String(GetStringChars((CTSString*)(begin + index)));
         QuadaRo.Domain.OX.Managed.SimpleClassProperty<QuadaRo.Domain.OX.Managed.SymbolInfo> symbolInfo = new QuadaRo.Domain.OX.Managed.SimpleClassProperty<QuadaRo.Domain.OX.Managed.SymbolInfo>("Value");
         symbolInfo.Value = new QuadaRo.Domain.OX.Managed.SymbolInfo();
         symbolInfo.Value.Symbol.Value = symbol;
-        String exchange = new String(GetStringChars((CTSString*)(*(byte**)items + index + 12)));
+        String exchange = new String(GetStringChars((CTSString*)&((std.SymbolDesc*)(*(byte**)items + index))->m_strExchange));
         symbolInfo.Value.Exchange.Value = exchange;
-        String description = new String(GetStringChars((CTSString*)(*(byte**)items + index + 4)));
+        String description = new String(GetStringChars((CTSString*)&((std.SymbolDesc*)(*(byte**)items + index))->m_strDescription));
         symbolInfo.Value.Description.Value = description;
         pAutoComplete.Add(symbolInfo);
         count++;
-        index += 56;
+        index += sizeof(std.SymbolDesc);
         // Begin is read again on every pass and the count recomputed in the loop test, so the
         // bound always reflects the vector's current pointers.
         begin = *(byte**)items;
-      } while ((uint)count < (uint)((*(byte**)((byte*)items + 4) - begin) / 56));
+      } while ((uint)count < (uint)((*(byte**)((byte*)&items->_Mylast) - begin) / sizeof(std.SymbolDesc)));
     }
     pAutoComplete.StartBatchUpdate(false);
   }
@@ -1307,8 +1307,8 @@ internal partial class Module1
       *(COrderBarProperties**)pThis = pOBP;
     }
     ResetOrderBarProperties(*(COrderBarProperties**)pThis);
-    // The order information holder lives 20 bytes into the model.
-    t = (MixModeModel*)((byte*)pThis + 20);
+    // The order information holder is the model's m_OrderInformation field.
+    t = (MixModeModel*)((byte*)&pThis->m_OrderInformation);
     RefreshOrderDetails((OrderInformationHolder*)t, order);
     GetOrderInformation((OrderInformationHolder*)t).CanSupportPostMarketForSTIB.Value = (Int16)(IsSTIBOrderAllowedAfterSessionCloseOn() ? 1 : 0);
     SetMarketData(pThis, order.MarketData);
@@ -1375,9 +1375,9 @@ internal partial class Module1
 
   internal static unsafe void SetStopLossType(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.SimpleValueProperty<int> closeAction)
   {
-    // The stop-loss holder lives 88 bytes into the model; Enable is set only after the property
+    // The stop-loss holder is the model's m_ClosePositionAction; Enable is set only after the property
     // has been attached.
-    MixModeModel* stopLossSection = (MixModeModel*)((byte*)pThis + 88);
+    MixModeModel* stopLossSection = (MixModeModel*)((byte*)&pThis->m_ClosePositionAction);
     Initialize((IntPropertyHolder*)stopLossSection, closeAction);
     if ((Object)(GetPropertyIfSet((IntPropertyHolder*)stopLossSection)) != null)
       GetProperty((IntPropertyHolder*)stopLossSection).Enable = CanModifyOrder(pThis);
@@ -1385,14 +1385,14 @@ internal partial class Module1
 
   internal static unsafe void SetConnectionState(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.SimpleValueProperty<int> connectionState)
   {
-    // The connection-state holder is 84 bytes in; its value is written only when a customer
+    // The connection-state holder is m_ConnectionState; its value is written only when a customer
     // interface is present, otherwise it keeps its previous value.
-    MixModeModel* t = (MixModeModel*)((byte*)pThis + 84);
+    MixModeModel* t = (MixModeModel*)((byte*)&pThis->m_ConnectionState);
     Initialize((IntPropertyHolder*)t, connectionState);
     if ((Object)(GetPropertyIfSet((IntPropertyHolder*)t)) != null)
     {
       GetProperty((IntPropertyHolder*)t).Enable = true;
-      CCustomerInterface* pCustomer = *(CCustomerInterface**)((byte*)pThis + 4);
+      CCustomerInterface* pCustomer = *(CCustomerInterface**)((byte*)&pThis->m_pCustomer);
       if (pCustomer != null)
         GetProperty((IntPropertyHolder*)t).Value = CCustomerInterface_IsConnected(pCustomer) ? 1 : 0;
     }
@@ -1400,7 +1400,7 @@ internal partial class Module1
 
   internal static unsafe void SetLegacyWarningMessage(MixModeModel* pThis, char* szMessage)
   {
-    MixModeModel* t = (MixModeModel*)((byte*)pThis + 80);
+    MixModeModel* t = (MixModeModel*)((byte*)&pThis->m_LastMessage);
     // The warning is written only when the string property was already set; otherwise the message
     // is dropped.
     if ((Object)(GetPropertyIfSet((StringPropertyHolder*)t)) != null)
@@ -1412,9 +1412,9 @@ internal partial class Module1
 
   internal static unsafe void SetCancelAction(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.SimpleValueProperty<int> cancelAction)
   {
-    // The cancel-action holder is 76 bytes in; like stop loss, it is enabled only when the order
+    // The cancel-action holder is m_CancelAction; like stop loss, it is enabled only when the order
     // can be modified.
-    MixModeModel* t = (MixModeModel*)((byte*)pThis + 76);
+    MixModeModel* t = (MixModeModel*)((byte*)&pThis->m_CancelAction);
     Initialize((IntPropertyHolder*)t, cancelAction);
     if ((Object)(GetPropertyIfSet((IntPropertyHolder*)t)) != null)
       GetProperty((IntPropertyHolder*)t).Enable = CanModifyOrder(pThis);

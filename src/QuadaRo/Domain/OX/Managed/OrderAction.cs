@@ -1,0 +1,10 @@
+namespace QuadaRo.Domain.OX.Managed
+{
+    public enum OrderAction
+    {
+        Buy,
+        Sell,
+        SellShort,
+        BuyToCover,
+    }
+}

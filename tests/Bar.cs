@@ -45,6 +45,14 @@ namespace QuadaRo.Domain.OX.Tests
             return this;
         }
 
+        /// <summary>
+        /// The model behind OrderDataModel, for the rules that the bar reaches only inside it.
+        /// </summary>
+        internal unsafe MixModeModel* Native
+        {
+            get { return ((CCustomerInterface*)TradingPlatform.s_clients[0])->m_pMixModeModel; }
+        }
+
         public void Dispose()
         {
             Container.Dispose();

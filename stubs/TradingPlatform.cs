@@ -80,10 +80,22 @@ public static unsafe class TradingPlatform
     /// </summary>
     public static void Reset()
     {
-        foreach (System.Collections.IList list in new System.Collections.IList[] { Accounts, Positions, Orders, OrderTypes, LotSelectionMethods, MRU, s_clients })
-            list.Clear();
-        Symbols.Clear(); Durations.Clear(); Routes.Clear(); Preferences.Clear(); FundSources.Clear();
-        TaxationMethods.Clear(); DefaultTaxationMethods.Clear(); s_subscriptions.Clear(); s_plDisabled.Clear();
+        Accounts.Clear();
+        Symbols.Clear();
+        Positions.Clear();
+        Orders.Clear();
+        Durations.Clear();
+        Routes.Clear();
+        Preferences.Clear();
+        FundSources.Clear();
+        TaxationMethods.Clear();
+        DefaultTaxationMethods.Clear();
+        OrderTypes.Clear();
+        LotSelectionMethods.Clear();
+        MRU.Clear();
+        s_clients.Clear();
+        s_subscriptions.Clear();
+        s_plDisabled.Clear();
         UserName = CustomerID = null;
         ConnectionState = 0;
         HasOrderExecution = true;

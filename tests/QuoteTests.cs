@@ -82,6 +82,11 @@ namespace QuadaRo.Domain.OX.Tests
                 bar.Msft.MarketOpen = false;
                 Assert.False(bar.Model.IsMarketOpen("MSFT"));
                 Assert.False(bar.Model.IsMarketOpen("NONE"));
+                Assert.Equal(0, bar.Order.CanSupportPostMarketForSTIB.Value);
+                TradingPlatform.STIBOrderAllowedAfterSessionClose = true;
+                Order order;
+                bar.Container.GetExportedValue<IOXDataModel>().InitOrder(out order);
+                Assert.Equal(1, order.CanSupportPostMarketForSTIB.Value);
             }
         }
 

@@ -169,17 +169,20 @@ namespace QuadaRo.Domain.OX.Managed
         private static PositionInfo NewPosition(MixModeModel* pThis, PlatformPosition p)
         {
             PositionInfo position = new PositionInfo();
-            PlatformAccount account = FindAccount(pThis, p.Account);
             position.Symbol.Value = p.Symbol;
-            position.Account.Value = account == null ? p.Account : AccountDisplayName(pThis, account);
+            position.Account.Value = ShownAccountName(pThis, p.Account);
             position.Quantity.Value = p.Quantity;
             position.OpenPL.Value = p.OpenPL;
             return position;
         }
 
-        private static PlatformAccount FindAccount(MixModeModel* pThis, string name)
+        /// <summary>
+        /// The shown name of the platform's account called name, or name when it has none such.
+        /// </summary>
+        private static string ShownAccountName(MixModeModel* pThis, string name)
         {
-            return Module1.GetCustomer(&pThis->m_spCustomer)->GetAccounts(AssetType.Unknown).FirstOrDefault(a => a.Name == name);
+            PlatformAccount account = Module1.GetCustomer(&pThis->m_spCustomer)->GetAccounts(AssetType.Unknown).FirstOrDefault(a => a.Name == name);
+            return account == null ? name : AccountDisplayName(pThis, account);
         }
 
         /// <summary>
@@ -195,10 +198,9 @@ namespace QuadaRo.Domain.OX.Managed
             foreach (PlatformOrder o in Module1.GetOrderExecutionManager(&pThis->m_spOrderExeMgr)->GetOpenOrders().OrderBy(o => int.Parse(o.Id)).ToList())
             {
                 Order order = new Order();
-                PlatformAccount account = FindAccount(pThis, o.Account);
                 order.OrderId.Value = o.Id;
                 order.Symbol.Symbol.Value = o.Symbol;
-                order.Account.Value = account == null ? o.Account : AccountDisplayName(pThis, account);
+                order.Account.Value = ShownAccountName(pThis, o.Account);
                 order.Quantity.Value = o.Quantity;
                 order.Action.Value = o.OpenClose == 'O' ? (o.Action == 'B' ? OrderAction.Buy : OrderAction.SellShort)
                                                         : (o.Action == 'S' ? OrderAction.Sell : OrderAction.BuyToCover);

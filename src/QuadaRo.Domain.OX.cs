@@ -1366,7 +1366,7 @@ internal partial class Module1
           ocoNode = ocoNode.Next;
           if (ocoNode == null)
             break;
-          UpdateOrderBarPropertiesOCO(pThis, currentParent, ocoNode.Value);
+          pOBP = currentParent;
         }
         while (true);
       }

@@ -123,7 +123,7 @@ namespace QuadaRo.Domain.OX.Tests
                 bar.Order.OCO.AddLast(Leg(OrderAction.Buy, OrderType.Limit, 10));
                 bar.Order.OCO.AddLast(Leg(OrderAction.Buy, OrderType.Stop, 10.5));
                 Send(bar);
-                Assert.Equal(new[] { "1  ", "2 1 ", "3 2 ", "4 1 ", "5  1", "6  1" }, TradingPlatform.Orders.Select(o => o.Id + " " + o.ParentId + " " + o.OcoId));
+                Assert.Equal(new[] { "1  ", "2 1 ", "3 2 ", "4 1 ", "5  1", "6  5" }, TradingPlatform.Orders.Select(o => o.Id + " " + o.ParentId + " " + o.OcoId));
                 Assert.Equal(new[] { 'B', 'S', 'S', 'S', 'B', 'B' }, TradingPlatform.Orders.Select(o => o.Action));
                 bar.Order.OSOChildren.Clear();
                 bar.Order.OCO.Clear();

@@ -486,8 +486,10 @@ namespace QuadaRo.Domain.OX
                 Marshal.FreeHGlobal((IntPtr)pModel);
                 throw;
             }
-            // Assigned only after construction succeeded. The fields below are cleared afterwards,
-            // so calling this again discards any cached collections and the order.
+            // Assigned only after construction succeeded. A previous model is released first (timer
+            // stopped, order handlers detached) and the fields below are cleared afterwards, so
+            // calling this again discards any cached collections and the order.
+            UnInitObject();
             m_Model = pModel;
 
             // set all managed properties to NULL

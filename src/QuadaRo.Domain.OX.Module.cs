@@ -375,7 +375,7 @@ internal partial class Module1
     Boolean bCanForward = CCustomerInterface_CanForwardToCustomer(pThis->m_pCustomer);
     SetConnectionState(pThis, GetPropertyIfSet(&pThis->m_ConnectionState));
     SetCancelAction(pThis, GetPropertyIfSet(&pThis->m_CancelAction));
-    SetStopLossType(pThis, GetPropertyIfSet(&pThis->m_ClosePositionAction));
+    SetClosePositionAction(pThis, GetPropertyIfSet(&pThis->m_ClosePositionAction));
     IBridgeManaged callback = MixModeModelAll.Callback(pThis);
     callback.EnableBuyButton(bCanForward);
     callback.EnableSellButton(bCanForward);

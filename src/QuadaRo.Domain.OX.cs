@@ -1185,13 +1185,9 @@ internal partial class Module1
 
   internal static void ActionPropertiesToMarket(QuadaRo.Domain.OX.Managed.OrderAction action, Int32 assetType, ref char actionType, ref char openClose)
   {
-    Int32 isEquity;
-    // Asset type 2 is treated as non-equity; every other value counts as equity.
-    if (assetType == 2)
-      isEquity = 0;
-    else
-      isEquity = 1;
-    Boolean bEquity = isEquity != 0;
+    // Equities short and cover with their own action codes; every other asset type opens and
+    // closes with buy and sell.
+    Boolean bEquity = assetType == (Int32)QuadaRo.Domain.OX.AssetType.Equity;
     // Actions not listed here leave actionType and openClose unchanged.
     switch (action)
     {
@@ -1203,12 +1199,12 @@ internal partial class Module1
         actionType = 'S';
         openClose = 'C';
         break;
-      // Short sell maps to 'S' for equity and 'T' otherwise, always opening. Example: SellShort
-      // with assetType 2 gives actionType 'T', openClose 'O'.
+      // Short sell maps to 'T' for equity and 'S' otherwise, always opening. Example: SellShort
+      // for an equity gives actionType 'T', openClose 'O'.
       case QuadaRo.Domain.OX.Managed.OrderAction.SellShort:
         {
           char c;
-          if (!bEquity)
+          if (bEquity)
             c = 'T';
           else
             c = 'S';
@@ -1216,11 +1212,11 @@ internal partial class Module1
           openClose = 'O';
         }
         break;
-      // Buy to cover maps to 'B' for equity and 'C' otherwise, always closing.
+      // Buy to cover maps to 'C' for equity and 'B' otherwise, always closing.
       case QuadaRo.Domain.OX.Managed.OrderAction.BuyToCover:
         {
           char c;
-          if (!bEquity)
+          if (bEquity)
             c = 'C';
           else
             c = 'B';
@@ -1373,14 +1369,14 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe void SetStopLossType(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.SimpleValueProperty<int> closeAction)
+  internal static unsafe void SetClosePositionAction(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.SimpleValueProperty<int> closeAction)
   {
-    // The stop-loss holder is the model's m_ClosePositionAction; Enable is set only after the property
-    // has been attached.
-    MixModeModel* stopLossSection = (MixModeModel*)((byte*)&pThis->m_ClosePositionAction);
-    Initialize((IntPropertyHolder*)stopLossSection, closeAction);
-    if ((Object)(GetPropertyIfSet((IntPropertyHolder*)stopLossSection)) != null)
-      GetProperty((IntPropertyHolder*)stopLossSection).Enable = CanModifyOrder(pThis);
+    // The close-action holder is the model's m_ClosePositionAction; Enable is set only after the
+    // property has been attached.
+    MixModeModel* closeActionSection = (MixModeModel*)((byte*)&pThis->m_ClosePositionAction);
+    Initialize((IntPropertyHolder*)closeActionSection, closeAction);
+    if ((Object)(GetPropertyIfSet((IntPropertyHolder*)closeActionSection)) != null)
+      GetProperty((IntPropertyHolder*)closeActionSection).Enable = CanModifyOrder(pThis);
   }
 
   internal static unsafe void SetConnectionState(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.SimpleValueProperty<int> connectionState)
@@ -1412,8 +1408,8 @@ internal partial class Module1
 
   internal static unsafe void SetCancelAction(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.SimpleValueProperty<int> cancelAction)
   {
-    // The cancel-action holder is m_CancelAction; like stop loss, it is enabled only when the order
-    // can be modified.
+    // The cancel-action holder is m_CancelAction; like the close action, it is enabled only when
+    // the order can be modified.
     MixModeModel* t = (MixModeModel*)((byte*)&pThis->m_CancelAction);
     Initialize((IntPropertyHolder*)t, cancelAction);
     if ((Object)(GetPropertyIfSet((IntPropertyHolder*)t)) != null)

@@ -129,7 +129,7 @@ namespace QuadaRo.Domain.OX.Managed
         internal void MarketDataPropertyChanged(string propName)
         {
             MixModeModel* pThis = Self();
-            MixModeModelAll.SetSelectedAccount(pThis, propName);
+            MixModeModelAll.MarketDataChanged(pThis, propName);
             if (propName == "Bid" || propName == "Ask" || propName == "Last")
                 MixModeModelAll.PriceChanged(pThis);
         }
@@ -235,7 +235,7 @@ namespace QuadaRo.Domain.OX.Managed
 
         internal void GetClosePositionActionStatus(SimpleValueProperty<int> closeAction)
         {
-            Module1.SetStopLossType(Self(), closeAction);
+            Module1.SetClosePositionAction(Self(), closeAction);
         }
 
         internal void GetPositions(CollectionPropertyEx<PositionInfo> positions)

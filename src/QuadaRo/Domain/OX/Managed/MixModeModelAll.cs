@@ -33,15 +33,15 @@ namespace QuadaRo.Domain.OX.Managed
         }
         internal static void SetCategory(MixModeModel* pThis, int l)
         {
-            // Only categories 0, 2, 3, 8 and 12 are stored. Any other value is dropped and keeps
-            // the previous category.
+            // Only the asset types future, equity, stock option, index option and forex are
+            // stored. Any other value is dropped and keeps the previous category.
             switch(l)
             {
-                case 2:
-                case 3:
-                case 8:
-                case 0:
-                case 12:
+                case (int)AssetType.Equity:
+                case (int)AssetType.StockOption:
+                case (int)AssetType.IndexOption:
+                case (int)AssetType.Future:
+                case (int)AssetType.Forex:
                     if(Mix(pThis)==null)return;
                     Mix(pThis).Category.Value=l;
                    break;
@@ -296,7 +296,7 @@ namespace QuadaRo.Domain.OX.Managed
         /// Reformats the display string of the market-data field named by propName, or refreshes
         /// state when category or exchange changes. Any other name is ignored.
         /// </summary>
-        internal static void SetSelectedAccount(MixModeModel* pThis, string propName)
+        internal static void MarketDataChanged(MixModeModel* pThis, string propName)
         {
             if (Symbol(pThis) == null) return;
             // 109 is the basecode used when the market data carries none.
@@ -429,7 +429,7 @@ namespace QuadaRo.Domain.OX.Managed
         /// need a nonzero scale and move, because tick is the divisor. Actions outside the four
         /// cases return dPrice unchanged.
         /// </summary>
-        internal static double ReverseRoundPrice(MixModeModel* pThis, double dPrice, double dPriceScale, double dMinMove, OrderAction action, OrderType type, [MarshalAs(UnmanagedType.U1)] bool bReserver)
+        internal static double ReverseRoundPrice(MixModeModel* pThis, double dPrice, double dPriceScale, double dMinMove, OrderAction action, OrderType type, [MarshalAs(UnmanagedType.U1)] bool bReverse)
         {
             double dRetPrice = dPrice;
             
@@ -439,10 +439,10 @@ namespace QuadaRo.Domain.OX.Managed
             // ticks.
             tick = dPriceScale * dMinMove;          
 
-            // For a limit order that is not reserved, Buy and BuyToCover round down and Sell and
+            // For a limit order that is not reversed, Buy and BuyToCover round down and Sell and
             // SellShort round up. With a 0.05 tick, 1.23 gives 1.20 for a buy and 1.25 for a sell.
             // Every other case uses the opposite direction.
-            if(type == OrderType.Limit && !bReserver)
+            if(type == OrderType.Limit && !bReverse)
             {
                 switch (action)
                 {
@@ -469,7 +469,7 @@ namespace QuadaRo.Domain.OX.Managed
             }
             else
             {
-                // Non-limit or reserved orders round the other way, so a Buy here goes up to the
+                // Non-limit or reversed orders round the other way, so a Buy here goes up to the
                 // next tick.
                 switch (action)
                 {

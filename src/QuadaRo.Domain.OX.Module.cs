@@ -232,7 +232,7 @@ internal partial class Module1
     return pOrder;
   }
 
-  internal static unsafe COrderBarProperties* CreateOrderInfo(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.Order order)
+  internal static unsafe COrderBarProperties* CreateOrderInfo(MixModeModel* pThis, Order order)
   {
     COrderBarProperties* pOBP = COrderBarProperties_ctor((COrderBarProperties*)@new((UInt32)sizeof(COrderBarProperties)), 0);
     FillOrderInfo(pThis, pOBP, order);
@@ -243,7 +243,7 @@ internal partial class Module1
   /// The order as the platform takes it: the action in market terms for the symbol's category,
   /// the account by name, and the prices snapped onto the tick grid when the quote gives one.
   /// </summary>
-  internal static unsafe void FillOrderInfo(MixModeModel* pThis, COrderBarProperties* pOBP, QuadaRo.Domain.OX.Managed.Order order)
+  internal static unsafe void FillOrderInfo(MixModeModel* pThis, COrderBarProperties* pOBP, Order order)
   {
     MarketData marketData = MixModeModelAll.Mix(pThis);
     PlatformOrder ticket = MixModeModel.Target<PlatformOrder>(pOBP->m_hTicket);
@@ -260,7 +260,7 @@ internal partial class Module1
     ticket.StopPrice = SnapPrice(pThis, order.StopPrice, marketData, order);
   }
 
-  private static unsafe Double? SnapPrice(MixModeModel* pThis, SimpleValueProperty<Double> price, MarketData marketData, QuadaRo.Domain.OX.Managed.Order order)
+  private static unsafe Double? SnapPrice(MixModeModel* pThis, SimpleValueProperty<Double> price, MarketData marketData, Order order)
   {
     if (!price.HasValue)
       return null;
@@ -288,7 +288,7 @@ internal partial class Module1
   /// </summary>
   internal static unsafe void AppendOSOToClipboard(MixModeModel* pThis, ACCTMGRENGLib.TSOEPrefsReasonEnum eReason)
   {
-    QuadaRo.Domain.OX.Managed.Order order = MixModeModelAll.Symbol(pThis);
+    Order order = MixModeModelAll.Symbol(pThis);
     if (order == null)
       return;
     FillOrderInfo(pThis, pThis->m_pOrderBarProperties, order);
@@ -298,14 +298,14 @@ internal partial class Module1
     Clipboard.SetText(text.ToString());
   }
 
-  internal static unsafe void RefreshOrderDetails(OrderInformationHolder* pThis, QuadaRo.Domain.OX.Managed.Order order)
+  internal static unsafe void RefreshOrderDetails(OrderInformationHolder* pThis, Order order)
   {
     MixModeModel.SetHandle(ref pThis->m_hOrder, order);
   }
 
-  internal static unsafe QuadaRo.Domain.OX.Managed.Order GetOrderInformation(OrderInformationHolder* pThis)
+  internal static unsafe Order GetOrderInformation(OrderInformationHolder* pThis)
   {
-    return MixModeModel.Target<QuadaRo.Domain.OX.Managed.Order>(pThis->m_hOrder);
+    return MixModeModel.Target<Order>(pThis->m_hOrder);
   }
 
   internal static unsafe void Initialize(IntPropertyHolder* pThis, SimpleValueProperty<Int32> property)
@@ -344,7 +344,7 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe Boolean CanModifyOrder(MixModeModel* pThis)
   {
-    QuadaRo.Domain.OX.Managed.Order order = MixModeModelAll.Symbol(pThis);
+    Order order = MixModeModelAll.Symbol(pThis);
     return CCustomerInterface_CanForwardToCustomer(pThis->m_pCustomer) && order != null && !String.IsNullOrEmpty(order.Symbol.Symbol.Value);
   }
 
@@ -353,13 +353,13 @@ internal partial class Module1
   /// </summary>
   internal static unsafe void SetMarketData(MixModeModel* pThis, MarketData marketData)
   {
-    QuadaRo.Domain.OX.Managed.Order order = MixModeModelAll.Symbol(pThis);
+    Order order = MixModeModelAll.Symbol(pThis);
     GetOrwPlatform(&pThis->m_spPlatform)->Subscribe(pThis->m_pCustomer, order.Symbol.Symbol.Value);
   }
 
   internal static unsafe void SetSymbolAccount(MixModeModel* pThis, char* lpszSymbol, char* lpszAccount, UInt32 global)
   {
-    QuadaRo.Domain.OX.Managed.Order order = MixModeModelAll.Symbol(pThis);
+    Order order = MixModeModelAll.Symbol(pThis);
     if (order == null)
       return;
     order.Account.Value = new String(lpszAccount);
@@ -390,7 +390,7 @@ internal partial class Module1
     MixModeModelAll.SetSortedAccounts(pThis, true);
     MixModeModelAll.UpdateAccountNameAlias(pThis);
     CollectionPropertyEx<PositionInfo> positions = MixModeModel.Target<CollectionPropertyEx<PositionInfo>>(pThis->m_hPositions);
-    CollectionPropertyEx<QuadaRo.Domain.OX.Managed.Order> orders = MixModeModel.Target<CollectionPropertyEx<QuadaRo.Domain.OX.Managed.Order>>(pThis->m_hOrders);
+    CollectionPropertyEx<Order> orders = MixModeModel.Target<CollectionPropertyEx<Order>>(pThis->m_hOrders);
     if (positions != null)
       positions.Clear();
     if (orders != null)

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using QuadaRo.Domain.OX;
 using QuadaRo.Domain.OX.Managed;
 
 internal partial class Module1
@@ -1183,25 +1184,25 @@ internal partial class Module1
     VarConfLimitStopOrder = GetStringResource(34345U);
   }
 
-  internal static void ActionPropertiesToMarket(QuadaRo.Domain.OX.Managed.OrderAction action, Int32 assetType, ref char actionType, ref char openClose)
+  internal static void ActionPropertiesToMarket(OrderAction action, Int32 assetType, ref char actionType, ref char openClose)
   {
     // Equities short and cover with their own action codes; every other asset type opens and
     // closes with buy and sell.
-    Boolean bEquity = assetType == (Int32)QuadaRo.Domain.OX.AssetType.Equity;
+    Boolean bEquity = assetType == (Int32)AssetType.Equity;
     // Actions not listed here leave actionType and openClose unchanged.
     switch (action)
     {
-      case QuadaRo.Domain.OX.Managed.OrderAction.Buy:
+      case OrderAction.Buy:
         actionType = 'B';
         openClose = 'O';
         break;
-      case QuadaRo.Domain.OX.Managed.OrderAction.Sell:
+      case OrderAction.Sell:
         actionType = 'S';
         openClose = 'C';
         break;
       // Short sell maps to 'T' for equity and 'S' otherwise, always opening. Example: SellShort
       // for an equity gives actionType 'T', openClose 'O'.
-      case QuadaRo.Domain.OX.Managed.OrderAction.SellShort:
+      case OrderAction.SellShort:
         {
           char c;
           if (bEquity)
@@ -1213,7 +1214,7 @@ internal partial class Module1
         }
         break;
       // Buy to cover maps to 'C' for equity and 'B' otherwise, always closing.
-      case QuadaRo.Domain.OX.Managed.OrderAction.BuyToCover:
+      case OrderAction.BuyToCover:
         {
           char c;
           if (bEquity)
@@ -1230,21 +1231,21 @@ internal partial class Module1
   internal static unsafe void HandleSymbolListReceived(SymbolAutoComplete.CWPFCallBackWrapper* wrapper, std.SymbolDescVector* symbolList)
   {
     // The wrapper keeps the target model pointer in its m_pModel field.
-    UpdateSymbolAutoComplete(*(MixModeModel**)((byte*)&wrapper->m_pModel), symbolList);
+    UpdateSymbolAutoComplete(wrapper->m_pModel, symbolList);
   }
 
   internal static unsafe void UpdateSymbolAutoComplete(MixModeModel* pThis, std.SymbolDescVector* items)
   {
-    QuadaRo.Domain.OX.Managed.CollectionProperty<QuadaRo.Domain.OX.Managed.SimpleClassProperty<QuadaRo.Domain.OX.Managed.SymbolInfo>> pAutoComplete = GetSymbolAutoComplete(pThis);
+    CollectionProperty<SimpleClassProperty<SymbolInfo>> pAutoComplete = GetSymbolAutoComplete(pThis);
     // Batches the clear and all additions so listeners see one update; the batch must be ended
     // below even when the list is empty.
     pAutoComplete.StartBatchUpdate(true);
     pAutoComplete.Clear();
     Int32 count = 0;
-    byte* begin = *(byte**)items;
+    byte* begin = (byte*)items->_Myfirst;
     // The count is the byte distance between the vector's begin and end pointers divided by the
     // size of one symbol entry.
-    if ((uint)((*(byte**)((byte*)&items->_Mylast) - begin) / sizeof(std.SymbolDesc)) > 0U)
+    if ((uint)(((byte*)items->_Mylast - begin) / sizeof(std.SymbolDesc)) > 0U)
     {
       Int32 index = 0;
       do
@@ -1252,20 +1253,20 @@ internal partial class Module1
         // Within an entry the symbol string comes first, then the description and the exchange
         // fields.
         String symbol = new String(GetStringChars((CTSString*)(begin + index)));
-        QuadaRo.Domain.OX.Managed.SimpleClassProperty<QuadaRo.Domain.OX.Managed.SymbolInfo> symbolInfo = new QuadaRo.Domain.OX.Managed.SimpleClassProperty<QuadaRo.Domain.OX.Managed.SymbolInfo>("Value");
-        symbolInfo.Value = new QuadaRo.Domain.OX.Managed.SymbolInfo();
+        SimpleClassProperty<SymbolInfo> symbolInfo = new SimpleClassProperty<SymbolInfo>("Value");
+        symbolInfo.Value = new SymbolInfo();
         symbolInfo.Value.Symbol.Value = symbol;
-        String exchange = new String(GetStringChars((CTSString*)&((std.SymbolDesc*)(*(byte**)items + index))->m_strExchange));
+        String exchange = new String(GetStringChars(&((std.SymbolDesc*)((byte*)items->_Myfirst + index))->m_strExchange));
         symbolInfo.Value.Exchange.Value = exchange;
-        String description = new String(GetStringChars((CTSString*)&((std.SymbolDesc*)(*(byte**)items + index))->m_strDescription));
+        String description = new String(GetStringChars(&((std.SymbolDesc*)((byte*)items->_Myfirst + index))->m_strDescription));
         symbolInfo.Value.Description.Value = description;
         pAutoComplete.Add(symbolInfo);
         count++;
         index += sizeof(std.SymbolDesc);
         // Begin is read again on every pass and the count recomputed in the loop test, so the
         // bound always reflects the vector's current pointers.
-        begin = *(byte**)items;
-      } while ((uint)count < (uint)((*(byte**)((byte*)&items->_Mylast) - begin) / sizeof(std.SymbolDesc)));
+        begin = (byte*)items->_Myfirst;
+      } while ((uint)count < (uint)(((byte*)items->_Mylast - begin) / sizeof(std.SymbolDesc)));
     }
     pAutoComplete.StartBatchUpdate(false);
   }
@@ -1277,12 +1278,11 @@ internal partial class Module1
       CCustomerInterface_HandleWorkspacePanelVisibilityChanged(pCustomer, isVisible);
   }
 
-  internal static unsafe void SetOrder(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.Order order)
+  internal static unsafe void SetOrder(MixModeModel* pThis, Order order)
   {
-    MixModeModel* t;
     // The order-bar properties object is created on first use and reused afterwards; it is reset
     // rather than rebuilt for each order.
-    if (*(COrderBarProperties**)pThis == null)
+    if (pThis->m_pOrderBarProperties == null)
     {
       COrderBarProperties* pMem = (COrderBarProperties*)@new(1496U);
       Boolean constructed = false;
@@ -1300,17 +1300,17 @@ internal partial class Module1
         if (!constructed)
           delete(pMem, 1496U);
       }
-      *(COrderBarProperties**)pThis = pOBP;
+      pThis->m_pOrderBarProperties = pOBP;
     }
-    ResetOrderBarProperties(*(COrderBarProperties**)pThis);
+    ResetOrderBarProperties(pThis->m_pOrderBarProperties);
     // The order information holder is the model's m_OrderInformation field.
-    t = (MixModeModel*)((byte*)&pThis->m_OrderInformation);
-    RefreshOrderDetails((OrderInformationHolder*)t, order);
-    GetOrderInformation((OrderInformationHolder*)t).CanSupportPostMarketForSTIB.Value = (Int16)(IsSTIBOrderAllowedAfterSessionCloseOn() ? 1 : 0);
+    OrderInformationHolder* orderInformation = &pThis->m_OrderInformation;
+    RefreshOrderDetails(orderInformation, order);
+    GetOrderInformation(orderInformation).CanSupportPostMarketForSTIB.Value = (Int16)(IsSTIBOrderAllowedAfterSessionCloseOn() ? 1 : 0);
     SetMarketData(pThis, order.MarketData);
   }
 
-  internal static unsafe void UpdateOrderBarProperties(MixModeModel* pThis, COrderBarProperties* pOBP, QuadaRo.Domain.OX.Managed.Order order)
+  internal static unsafe void UpdateOrderBarProperties(MixModeModel* pThis, COrderBarProperties* pOBP, Order order)
   {
     // Existing orders are removed one at a time from the front until none remain, then any
     // remaining used state is cleared, so the rebuild starts from an empty tree.
@@ -1323,15 +1323,14 @@ internal partial class Module1
     UpdateOrderBarPropertiesOCO(pThis, pOBP, order);
   }
 
-  internal static unsafe void UpdateOrderBarPropertiesOSO(MixModeModel* pThis, COrderBarProperties* pOBP, QuadaRo.Domain.OX.Managed.Order order)
+  internal static unsafe void UpdateOrderBarPropertiesOSO(MixModeModel* pThis, COrderBarProperties* pOBP, Order order)
   {
-    System.Collections.IEnumerator enumerator;
-    enumerator = order.OSOChildren.GetEnumerator();
+    IEnumerator enumerator = order.OSOChildren.GetEnumerator();
     if (enumerator.MoveNext())
     {
       do
       {
-        QuadaRo.Domain.OX.Managed.Order osoChild = (QuadaRo.Domain.OX.Managed.Order)enumerator.Current;
+        Order osoChild = (Order)enumerator.Current;
         COrderBarProperties* osoChildInfo = CreateOrderInfo(pThis, osoChild);
         COrderBarProperties* newChildInfo = AddChildOrder(pOBP, osoChildInfo);
         // Recurses so each OSO child's own children are nested under the properties just added for
@@ -1342,9 +1341,9 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe void UpdateOrderBarPropertiesOCO(MixModeModel* pThis, COrderBarProperties* pOBP, QuadaRo.Domain.OX.Managed.Order order)
+  internal static unsafe void UpdateOrderBarPropertiesOCO(MixModeModel* pThis, COrderBarProperties* pOBP, Order order)
   {
-    System.Collections.Generic.LinkedListNode<QuadaRo.Domain.OX.Managed.Order> ocoNode;
+    LinkedListNode<Order> ocoNode;
     COrderBarProperties* parent, currentParent;
     // A null or empty OCO list adds nothing.
     if ((order.OCO != null) && (order.OCO.Count != 0))
@@ -1369,50 +1368,50 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe void SetClosePositionAction(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.SimpleValueProperty<int> closeAction)
+  internal static unsafe void SetClosePositionAction(MixModeModel* pThis, SimpleValueProperty<int> closeAction)
   {
     // The close-action holder is the model's m_ClosePositionAction; Enable is set only after the
     // property has been attached.
-    MixModeModel* closeActionSection = (MixModeModel*)((byte*)&pThis->m_ClosePositionAction);
-    Initialize((IntPropertyHolder*)closeActionSection, closeAction);
-    if ((Object)(GetPropertyIfSet((IntPropertyHolder*)closeActionSection)) != null)
-      GetProperty((IntPropertyHolder*)closeActionSection).Enable = CanModifyOrder(pThis);
+    IntPropertyHolder* closeActionHolder = &pThis->m_ClosePositionAction;
+    Initialize(closeActionHolder, closeAction);
+    if (GetPropertyIfSet(closeActionHolder) != null)
+      GetProperty(closeActionHolder).Enable = CanModifyOrder(pThis);
   }
 
-  internal static unsafe void SetConnectionState(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.SimpleValueProperty<int> connectionState)
+  internal static unsafe void SetConnectionState(MixModeModel* pThis, SimpleValueProperty<int> connectionState)
   {
     // The connection-state holder is m_ConnectionState; its value is written only when a customer
     // interface is present, otherwise it keeps its previous value.
-    MixModeModel* t = (MixModeModel*)((byte*)&pThis->m_ConnectionState);
-    Initialize((IntPropertyHolder*)t, connectionState);
-    if ((Object)(GetPropertyIfSet((IntPropertyHolder*)t)) != null)
+    IntPropertyHolder* connectionStateHolder = &pThis->m_ConnectionState;
+    Initialize(connectionStateHolder, connectionState);
+    if (GetPropertyIfSet(connectionStateHolder) != null)
     {
-      GetProperty((IntPropertyHolder*)t).Enable = true;
-      CCustomerInterface* pCustomer = *(CCustomerInterface**)((byte*)&pThis->m_pCustomer);
+      GetProperty(connectionStateHolder).Enable = true;
+      CCustomerInterface* pCustomer = pThis->m_pCustomer;
       if (pCustomer != null)
-        GetProperty((IntPropertyHolder*)t).Value = CCustomerInterface_IsConnected(pCustomer) ? 1 : 0;
+        GetProperty(connectionStateHolder).Value = CCustomerInterface_IsConnected(pCustomer) ? 1 : 0;
     }
   }
 
   internal static unsafe void SetLegacyWarningMessage(MixModeModel* pThis, char* szMessage)
   {
-    MixModeModel* t = (MixModeModel*)((byte*)&pThis->m_LastMessage);
+    StringPropertyHolder* lastMessageHolder = &pThis->m_LastMessage;
     // The warning is written only when the string property was already set; otherwise the message
     // is dropped.
-    if ((Object)(GetPropertyIfSet((StringPropertyHolder*)t)) != null)
+    if (GetPropertyIfSet(lastMessageHolder) != null)
     {
       String warning = new String(szMessage);
-      GetProperty((StringPropertyHolder*)t).Value = warning;
+      GetProperty(lastMessageHolder).Value = warning;
     }
   }
 
-  internal static unsafe void SetCancelAction(MixModeModel* pThis, QuadaRo.Domain.OX.Managed.SimpleValueProperty<int> cancelAction)
+  internal static unsafe void SetCancelAction(MixModeModel* pThis, SimpleValueProperty<int> cancelAction)
   {
     // The cancel-action holder is m_CancelAction; like the close action, it is enabled only when
     // the order can be modified.
-    MixModeModel* t = (MixModeModel*)((byte*)&pThis->m_CancelAction);
-    Initialize((IntPropertyHolder*)t, cancelAction);
-    if ((Object)(GetPropertyIfSet((IntPropertyHolder*)t)) != null)
-      GetProperty((IntPropertyHolder*)t).Enable = CanModifyOrder(pThis);
+    IntPropertyHolder* cancelActionHolder = &pThis->m_CancelAction;
+    Initialize(cancelActionHolder, cancelAction);
+    if (GetPropertyIfSet(cancelActionHolder) != null)
+      GetProperty(cancelActionHolder).Enable = CanModifyOrder(pThis);
   }
 }

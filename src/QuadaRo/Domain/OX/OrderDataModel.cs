@@ -544,12 +544,8 @@ namespace QuadaRo.Domain.OX
                     m_TimerObject.Stop();
 
                 m_Model->CancelQuotesAndPositions();
-                MixModeModel* pTmp = m_Model;
-                if (pTmp != null)
-                {
-                    pTmp->UnInitObject();
-                    Marshal.FreeHGlobal((IntPtr)pTmp);
-                }
+                m_Model->UnInitObject();
+                Marshal.FreeHGlobal((IntPtr)m_Model);
                 // Clearing the pointer turns the null-guarded members into no-ops and makes a
                 // second UnInitObject do nothing.
                 m_Model = null;

@@ -14,7 +14,6 @@ namespace QuadaRo.Domain.OX.Managed
     /// </summary>
     internal unsafe struct MixModeModel
     {
-        // Kept first: the module reads it as *(COrderBarProperties**)pThis.
         internal COrderBarProperties* m_pOrderBarProperties;
         internal CCustomerInterface* m_pCustomer;
         internal CAccountsInterface* m_pAccounts;

@@ -248,13 +248,12 @@ namespace QuadaRo.Domain.OX.Managed
             Preferences p = GetPrefs(pThis, false);
             if (p != null)
             {
-                Preferences temp;
-                temp = GetPrefsEx(pThis, AssetType.Unknown, false);
-                if (temp != null)
+                Preferences fetched = GetPrefsEx(pThis, AssetType.Unknown, false);
+                if (fetched != null)
                 {
                     // The cached object is filled in place rather than replaced, so holders of the
                     // reference see the new values.
-                    p.SetValue(temp);
+                    p.SetValue(fetched);
                 }
             }
         }
@@ -289,7 +288,7 @@ namespace QuadaRo.Domain.OX.Managed
             {
                 prefs = GetPrefsEx(pThis, assetType, false);
             }
-            return prefs != null?true:false;
+            return prefs != null;
         }
               
         /// <summary>
@@ -433,7 +432,7 @@ namespace QuadaRo.Domain.OX.Managed
         {
             double dRetPrice = dPrice;
             
-            double dPriceStrt, tick;
+            double tick;
 
             // With price scale 0.01 and min move 5, the tick is 0.05. A price of 1.23 is 24.6
             // ticks.
@@ -450,20 +449,16 @@ namespace QuadaRo.Domain.OX.Managed
                         // The tick count is rounded to 7 digits before Floor or Ceiling. Without
                         // that, a quotient like 23.9999999999 from binary error would floor to 23
                         // instead of 24.
-                        dPriceStrt = Math.Floor(RoundOffDbl(dPrice / tick, 7)) * tick;
-                        dRetPrice = dPriceStrt;
+                        dRetPrice = Math.Floor(RoundOffDbl(dPrice / tick, 7)) * tick;
                         break;
                     case OrderAction.Sell:
-                        dPriceStrt = Math.Ceiling(RoundOffDbl(dPrice / tick, 7)) * tick;
-                        dRetPrice = dPriceStrt;
+                        dRetPrice = Math.Ceiling(RoundOffDbl(dPrice / tick, 7)) * tick;
                         break;
                     case OrderAction.SellShort:
-                        dPriceStrt = Math.Ceiling(RoundOffDbl(dPrice / tick, 7)) * tick;
-                        dRetPrice = dPriceStrt;
+                        dRetPrice = Math.Ceiling(RoundOffDbl(dPrice / tick, 7)) * tick;
                         break;
                     case OrderAction.BuyToCover:
-                        dPriceStrt = Math.Floor(RoundOffDbl(dPrice / tick, 7)) * tick;
-                        dRetPrice = dPriceStrt;
+                        dRetPrice = Math.Floor(RoundOffDbl(dPrice / tick, 7)) * tick;
                         break;
                 }                
             }
@@ -474,20 +469,16 @@ namespace QuadaRo.Domain.OX.Managed
                 switch (action)
                 {
                     case OrderAction.Buy:
-                        dPriceStrt = Math.Ceiling(RoundOffDbl(dPrice / tick, 7)) * tick;
-                        dRetPrice = dPriceStrt;
+                        dRetPrice = Math.Ceiling(RoundOffDbl(dPrice / tick, 7)) * tick;
                         break;
                     case OrderAction.Sell:
-                        dPriceStrt = Math.Floor(RoundOffDbl(dPrice / tick, 7)) * tick;
-                        dRetPrice = dPriceStrt;
+                        dRetPrice = Math.Floor(RoundOffDbl(dPrice / tick, 7)) * tick;
                         break;
                     case OrderAction.SellShort:
-                        dPriceStrt = Math.Floor(RoundOffDbl(dPrice / tick, 7)) * tick;
-                        dRetPrice = dPriceStrt;
+                        dRetPrice = Math.Floor(RoundOffDbl(dPrice / tick, 7)) * tick;
                         break;
                     case OrderAction.BuyToCover:
-                        dPriceStrt = Math.Ceiling(RoundOffDbl(dPrice / tick, 7)) * tick;
-                        dRetPrice = dPriceStrt;
+                        dRetPrice = Math.Ceiling(RoundOffDbl(dPrice / tick, 7)) * tick;
                         break;
                 }            
             }

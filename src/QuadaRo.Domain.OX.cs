@@ -538,9 +538,9 @@ internal partial class Module1
 
   internal static unsafe void CCustomerInterface_HandleSymbolAccountChange(CCustomerInterface* pThis, char* lpszSymbol, char* lpszAccount, IDispatch* pDisp, UInt32 local, UInt32 global)
   {
-    MixModeModel* innerPtr = pThis->m_pMixModeModel;
-    if (innerPtr != null)
-      SetSymbolAccount(innerPtr, lpszSymbol, lpszAccount, global);
+    MixModeModel* pMixedMode = pThis->m_pMixModeModel;
+    if (pMixedMode != null)
+      SetSymbolAccount(pMixedMode, lpszSymbol, lpszAccount, global);
   }
 
   internal static unsafe void CCustomerInterface_HandleFDCNChange(CCustomerInterface* pThis, char* lpszFDCNID, Int32 lState, Int32 bSilent)
@@ -549,16 +549,16 @@ internal partial class Module1
     // only when a model exists.
     AssignString((ATL.CStringT*)&pThis->m_strFDCNID, lpszFDCNID);
     pThis->m_nState = lState;
-    MixModeModel* innerPtr = pThis->m_pMixModeModel;
-    if (innerPtr != null)
-      UpdatePanel(innerPtr);
+    MixModeModel* pMixedMode = pThis->m_pMixModeModel;
+    if (pMixedMode != null)
+      UpdatePanel(pMixedMode);
   }
 
   internal static unsafe void CCustomerInterface_HandleAppendOSO(CCustomerInterface* pThis, ACCTMGRENGLib.TSOEPrefsReasonEnum eReason)
   {
-    MixModeModel* innerPtr = pThis->m_pMixModeModel;
-    if (innerPtr != null)
-      AppendOSOToClipboard(innerPtr, eReason);
+    MixModeModel* pMixedMode = pThis->m_pMixModeModel;
+    if (pMixedMode != null)
+      AppendOSOToClipboard(pMixedMode, eReason);
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
